@@ -10,46 +10,31 @@ using Xunit;
 
 namespace KEdCaimpBD.Tests
 {
-	public class ServidorDePrueba : IDisposable
+	public class KEdCaimpTests : IDisposable
 	{
-		public readonly string Puerto;
+		private readonly string puerto;
 		private readonly ServiceHost host;
+		private KEdCaimp kedcaimp;
 
-		public ServidorDePrueba()
+		public KEdCaimpTests()
 		{
 			var libre = new TcpListener(IPAddress.Loopback, 0);
 			libre.Start();
-			int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+			puerto = ((IPEndPoint)libre.LocalEndpoint).Port.ToString();
 			libre.Stop();
-			host = KEdCaimpWCF.Programa.Abrir(puerto);
-			Puerto = puerto.ToString();
-		}
-
-		public void Dispose()
-		{
-			host.Close();
-		}
-	}
-
-	public class KEdCaimpTests : IClassFixture<ServidorDePrueba>, IDisposable
-	{
-		private readonly ServidorDePrueba servidor;
-		private KEdCaimp kedcaimp;
-
-		public KEdCaimpTests(ServidorDePrueba servidor)
-		{
-			this.servidor = servidor;
+			host = KEdCaimpWCF.Programa.Abrir(int.Parse(puerto));
 		}
 
 		public void Dispose()
 		{
 			kedcaimp.Dispose();
+			host.Close();
 		}
 
 		private KEdCaimp Abre()
 		{
 			kedcaimp = new KEdCaimp();
-			kedcaimp.Set_Appserver("localhost", servidor.Puerto);
+			kedcaimp.Set_Appserver("localhost", puerto);
 			return kedcaimp;
 		}
 
