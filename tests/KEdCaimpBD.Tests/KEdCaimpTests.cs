@@ -46,6 +46,13 @@ namespace KEdCaimpBD.Tests
 			return kedcaimp;
 		}
 
+		private void Guarda(string proveedor, string lineas)
+		{
+			int errores;
+			object dueno = "";
+			kedcaimp.AS_ApplyUpdates(proveedor, Encoding.UTF8.GetBytes(lineas), 0, out errores, ref dueno);
+		}
+
 		[Fact]
 		public void ProgramLogin_entrega_el_usuario()
 		{
@@ -138,9 +145,7 @@ namespace KEdCaimpBD.Tests
 		public void AS_GetProviderNames_lista_los_proveedores()
 		{
 			Conecta("ana");
-			int errores;
-			object dueno = "";
-			kedcaimp.AS_ApplyUpdates("Cargos", Encoding.UTF8.GetBytes("1;Jefe"), 0, out errores, ref dueno);
+			Guarda("Cargos", "1;Jefe");
 			Assert.Contains("Cargos", ((string)kedcaimp.AS_GetProviderNames()).Split('\n'));
 		}
 
@@ -148,9 +153,8 @@ namespace KEdCaimpBD.Tests
 		public void AS_RowRequest_devuelve_los_registros_que_empiezan_por_la_fila()
 		{
 			Conecta("ana");
-			int errores;
+			Guarda("Ciudades", "05;Medellín\n11;Bogotá\n05;Envigado");
 			object dueno = "";
-			kedcaimp.AS_ApplyUpdates("Ciudades", Encoding.UTF8.GetBytes("05;Medellín\n11;Bogotá\n05;Envigado"), 0, out errores, ref dueno);
 			var filas = kedcaimp.AS_RowRequest("Ciudades", "05", 0, ref dueno);
 			Assert.Equal("05;Medellín\n05;Envigado", Encoding.UTF8.GetString((byte[])filas));
 		}
@@ -192,9 +196,9 @@ namespace KEdCaimpBD.Tests
 		public void DBNull_se_envia_como_cadena_vacia_y_Params_vuelve_vacio()
 		{
 			Conecta("ana");
-			int errores, leidos;
+			Guarda("Bancos", "1;Banco");
+			int leidos;
 			object dueno = "", parametros = DBNull.Value, salida;
-			kedcaimp.AS_ApplyUpdates("Bancos", Encoding.UTF8.GetBytes("1;Banco"), 0, out errores, ref dueno);
 			kedcaimp.AS_GetRecords("Bancos", -1, out leidos, 0, "", ref parametros, ref dueno);
 			Assert.Equal("", parametros);
 			parametros = 5;
