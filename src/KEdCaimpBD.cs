@@ -271,7 +271,7 @@ namespace KEdCaimpBD
 			{
 				p_data_out = 0;
 				p_txtError = tEx.Message;
-				return 0;
+				return -1;
 			}
 			catch (Exception ex)
 			{

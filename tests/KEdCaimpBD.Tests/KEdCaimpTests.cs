@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -63,12 +64,19 @@ namespace KEdCaimpBD.Tests
 		}
 
 		[Fact]
-		public void ProgramLogin_fallido_devuelve_el_codigo_y_el_texto_del_servidor()
+		public void ProgramLogin_fallido_o_vencido_devuelve_un_codigo_de_error_y_su_texto()
 		{
 			object datos;
 			string error;
 			Assert.Equal(1, Abre().ProgramLogin(new object[] { "", "clave" }, out datos, out error));
 			Assert.Equal("El usuario está vacío", error);
+			var canal = (IContextChannel)typeof(KEdCaimp).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kedcaimp);
+			canal.OperationTimeout = TimeSpan.FromSeconds(1);
+			lock (Console.Out)
+			{
+				// El servidor anota cada llamada en Console.Out: mientras la prueba lo retiene, el ingreso vence el plazo
+				Assert.NotEqual(0, kedcaimp.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+			}
 		}
 
 		[Fact]
