@@ -480,11 +480,11 @@ namespace KEdCaimpBD
 
 
 
-		private  string g_valueA;
-		private string g_valueB;
+		private string g_servidor;
+		private string g_puerto;
 		private void InicializaServer()
 		{
-			this.Set_Appserver(g_valueA, g_valueB);
+			this.Set_Appserver(g_servidor, g_puerto);
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
 			{
 				throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -492,11 +492,11 @@ namespace KEdCaimpBD
 		}
 
 
-		public void Set_Appserver(string valueA, string valueB)
+		public void Set_Appserver(string servidor, string puerto)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
-			com = new ServiceWrapper<IKEdCaimpWCF>(valueA, valueB).Channel;
+			g_servidor = servidor;
+			g_puerto = puerto;
+			com = new ServiceWrapper<IKEdCaimpWCF>(servidor, puerto).Channel;
 		}
 
 		private void OnChannelFaulted(object sender, EventArgs e)
@@ -530,7 +530,7 @@ namespace KEdCaimpBD
 	[Guid("E7D02A07-0032-4DC4-B2B3-A57D90951F5F")]
 	public interface IKEdCaimp
 	{
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string servidor, string puerto);
 
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 		int Generic(object pDataIN, out object pDataOUT);
