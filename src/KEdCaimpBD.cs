@@ -514,7 +514,7 @@ namespace KEdCaimpBD
 				}
 				else
 				{
-					((ICommunicationObject)(IClientChannel)(com)).Close();
+					((IClientChannel)com).Close();
 				}
 			}
 
