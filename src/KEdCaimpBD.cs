@@ -402,8 +402,7 @@ namespace KEdCaimpBD
 			try
 			{
 				object[] _parametros = (object[])pDataIN;
-				int result = com.GenerarRMT(_parametros);
-				return result;
+				return com.GenerarRMT(_parametros);
 			}
 			catch (FaultException ex)
 			{
